@@ -158,8 +158,6 @@ namespace Common.DataAccess
 				{
 					p.Value = values[index];
 				}
-
-				command.Parameters.Add(p);
 			}
 		}
 

@@ -5,3 +5,5 @@ using System.Web.UI;
 [assembly: WebResource("Common.Resources.Image.calendarDrop.gif", "image/gif")]
 [assembly: WebResource("Common.Resources.Image.calendarDrop1.gif", "image/gif")]
 [assembly: WebResource("Common.Resources.Htm.UploadProgressBar.htm", "text/html")]
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Common.Tests")]

@@ -61,6 +61,7 @@ namespace Common.Web.RssHelp
             sb.Append("<url><![CDATA[");
             sb.Append(url);
             sb.Append("]]></url>");
+            sb.Append("</image>");
 
             return sb.ToString();
         }
