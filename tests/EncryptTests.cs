@@ -12,13 +12,48 @@ namespace Common.Tests
         {
             WebDomain.Run(() =>
             {
-            IEncryptRe encoder = Factory.GetInstanceRe();
-            foreach (string text in new[] { "AB12", "hello world", "?", "中文 & more/\\+=", "" , "a longer text that spans several cipher blocks 0123456789" })
+                IEncryptRe encoder = Factory.GetInstanceRe();
+                Assert.Same(encoder, Factory.GetInstanceRe("EncryptRe"));
+                string ciphers = "";
+                // "e" ciphers to "SnOpQtuGe3K5ZmvrGzU+/w==", "h" to "/Qtd...": every substituted character occurs.
+                foreach (string text in new[] { "e", "h", "AB12", "?", "中文 & more/\\+=", "", "a longer text that spans several cipher blocks 0123456789" })
+                {
+                    ciphers += new SymmetrySecret(text).Encrypt();
+                    string token = encoder.EncryptString(text);
+                    Assert.Equal(-1, token.IndexOfAny("=?/&\\+".ToCharArray()));
+                    Assert.Equal(text, encoder.DecryptString(token));
+                }
+                Assert.Contains("+", ciphers);
+                Assert.Contains("/", ciphers);
+                Assert.Contains("=", ciphers);
+            });
+        }
+
+        [Fact]
+        public void HashIsSha1HexAndDefaultProviderIsTheConfiguredOne()
+        {
+            WebDomain.Run(() =>
             {
-                string token = encoder.EncryptString(text);
-                Assert.Equal(-1, token.IndexOfAny("=?/&\\+".ToCharArray()));
-                Assert.Equal(text, Factory.GetInstanceRe("EncryptRe").DecryptString(token));
-            }
+                Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", Factory.GetInstanceUnRe().EncryptString("abc"));
+                // defaultProvider="EncryptUnRe" in the configuration.
+                IEncrypt byDefault = Factory.GetInstance();
+                Assert.IsType<EncryptUnRe>(byDefault);
+                Assert.Same(byDefault, Factory.GetInstance());
+                Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", byDefault.EncryptString("abc"));
+            });
+        }
+
+        [Fact]
+        public void UnknownOrMistypedProviderFailsAndIsNotCached()
+        {
+            WebDomain.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Throws<KeyNotFoundException>(() => Factory.GetInstanceRe("NoSuchProvider"));
+                    // EncryptRe is configured, but its class is not an IEncryptUnRe.
+                    Assert.Throws<InvalidCastException>(() => Factory.GetInstanceUnRe("EncryptRe"));
+                }
             });
         }
     }

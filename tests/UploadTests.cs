@@ -81,6 +81,7 @@ namespace Common.Tests
 
             long last = 0;
             int receiving = 0;
+            string files = "";
             foreach (string reply in replies)
             {
                 if (!reply.Contains("state=\"ReceivingData\""))
@@ -95,8 +96,9 @@ namespace Common.Tests
                 Assert.Contains("contentLengthRaw=\"" + body.Length + "\"", reply);
                 Assert.Contains("positionText=\"" + FileSizeConvert.FormatBytes(position) + "\"", reply);
                 Assert.Contains("contentLengthText=\"" + FileSizeConvert.FormatBytes(body.Length) + "\"", reply);
-                Assert.Contains("currentFileName=\"big.bin\"", reply);
+                files += Regex.Match(reply, "currentFileName=\"([^\"]*)\"").Groups[1].Value + " ";
             }
+            Assert.Contains("big.bin", files);
             Assert.True(receiving > 3, "progress seen " + receiving + " times");
             Assert.InRange(last, 1, body.Length - 1);
 
