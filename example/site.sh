@@ -19,7 +19,9 @@ case "${1:-}" in
     apache2 -f "$PWD/apache.conf" -k start
     echo "example site: http://127.0.0.1:$SITE_PORT/Default.aspx" ;;
   stop)
-    apache2 -f "$PWD/apache.conf" -k stop ;;
+    apache2 -f "$PWD/apache.conf" -k stop
+    # Apache does not always end mod-mono-server4 with it (seen after the tests ran): end it here.
+    pkill -f "mod-mono-server4.exe --filename $SITE_RUN/" || true ;;
   *)
     echo "usage: $0 start|stop [PORT] [--no-build]" >&2; exit 2 ;;
 esac

@@ -61,7 +61,7 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void SlowUploadReportsProgressAndSavesTheFiles()
+        public async Task SlowUploadReportsProgressAndSavesTheFiles()
         {
             string path = "/Default.aspx?CommonUploadID=slow" + Environment.TickCount;
             byte[] big = new byte[300000];
@@ -75,9 +75,9 @@ namespace Common.Tests
             while (!post.IsCompleted)
             {
                 replies.Add(site.PostXml("<UploadState id='" + path.Substring(path.IndexOf('=') + 1) + "'/>"));
-                Thread.Sleep(100);
+                await Task.Delay(100);
             }
-            string page = post.Result;
+            string page = await post;
 
             long last = 0;
             int receiving = 0;
