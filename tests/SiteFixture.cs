@@ -114,6 +114,7 @@ namespace Common.Tests
         public void Dispose()
         {
             Site("stop");
+            Directory.Delete(Path.GetDirectoryName(SiteDir), true);
         }
     }
 
