@@ -78,22 +78,24 @@ namespace Common.SlickUpload
             }
             UploadedFileCollection files = new UploadedFileCollection();
             context.Items[FilesKey] = files;
+            FileWriter writer = new FileWriter(status, files);
             try
             {
-                byte[] body = ReadBody(context, status, new FileWriter(status, files));
+                byte[] body = ReadBody(context, status, writer);
                 typeof(HttpRequest).GetField("input_stream", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(request, new MemoryStream(body, 0, body.Length, false, true));
                 status.SetState(UploadState.Complete);
             }
-            catch (DisconnectedException)
+            catch (Exception ex)
             {
+                // Close a file cut off midway, so that EndRequest deletes it with the others.
+                writer.EndPart(true);
                 status.SetState(UploadState.Error);
+                if (!(ex is DisconnectedException))
+                {
+                    throw;
+                }
                 application.CompleteRequest();
-            }
-            catch
-            {
-                status.SetState(UploadState.Error);
-                throw;
             }
         }
 
