@@ -13,6 +13,7 @@ namespace Common.SlickUpload
     {
         private enum ReadState { Data, AfterDelimiter, Headers, Done }
 
+        private static readonly byte[] HeadersEnd = { 13, 10, 13, 10 };
         private readonly byte[] _delimiter;
         private readonly IMimePushHandler _handler;
         private byte[] _pending;
@@ -82,7 +83,7 @@ namespace Common.SlickUpload
                         _state = isLast ? ReadState.Done : ReadState.Headers;
                         break;
                     case ReadState.Headers:
-                        int headersEnd = IndexOf(new byte[] { 13, 10, 13, 10 }, pos);
+                        int headersEnd = IndexOf(HeadersEnd, pos);
                         if (headersEnd < 0)
                         {
                             more = false;
