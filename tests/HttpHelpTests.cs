@@ -64,7 +64,7 @@ namespace Common.Tests
             {
                 try
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 4; i++)
                     {
                         HttpListenerContext ctx = listener.GetContext();
                         byte[] body = ctx.Request.Url.AbsolutePath == "/bin" ? bytes : Encoding.UTF8.GetBytes("<p>hi é</p>");
@@ -78,7 +78,8 @@ namespace Common.Tests
             server.Start();
             try
             {
-                Assert.Equal(bytes, HttpHelp.GetUrlBytes("http://127.0.0.1:" + port + "/bin"));
+                for (int i = 0; i < 3; i++)
+                    Assert.Equal(bytes, HttpHelp.GetUrlBytes("http://127.0.0.1:" + port + "/bin"));
                 Assert.Equal("<p>hi ??</p>", HttpHelp.GetUrlStrs("http://127.0.0.1:" + port + "/text"));
                 Assert.True(server.Join(10000));
             }

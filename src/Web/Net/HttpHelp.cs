@@ -20,22 +20,23 @@ namespace Common.Web.Net
         {
             //-------得到html页面字节流
             HttpWebRequest htmlRequest = (HttpWebRequest)WebRequest.Create(urlPage);
-            HttpWebResponse htmlResponse = (HttpWebResponse)htmlRequest.GetResponse();
-
-            byte[] htmlBuffer = new byte[htmlResponse.ContentLength];
-            Stream htmlStream = htmlResponse.GetResponseStream();
-
-            int total = Convert.ToInt32(htmlResponse.ContentLength);
-            int offset = 0;
-            while (offset < total)
+            using (HttpWebResponse htmlResponse = (HttpWebResponse)htmlRequest.GetResponse())
             {
-                int read = htmlStream.Read(htmlBuffer, offset, total - offset);
-                if (read <= 0)
-                    break;
-                offset += read;
-            }
+                byte[] htmlBuffer = new byte[htmlResponse.ContentLength];
+                Stream htmlStream = htmlResponse.GetResponseStream();
 
-            return htmlBuffer;
+                int total = Convert.ToInt32(htmlResponse.ContentLength);
+                int offset = 0;
+                while (offset < total)
+                {
+                    int read = htmlStream.Read(htmlBuffer, offset, total - offset);
+                    if (read <= 0)
+                        break;
+                    offset += read;
+                }
+
+                return htmlBuffer;
+            }
         }
 
         /// <summary>
