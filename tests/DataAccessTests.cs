@@ -76,6 +76,11 @@ namespace Common.Tests
                 db.ExecuteNonQuery(entity);
                 Assert.Equal(2, entity.GetObjects()[2]);
                 Assert.Equal("Bob", db.ExecuteScalar(CommandType.Text, "select name from member where id = @id", new SqlParameter("@id", 2)));
+
+                // The set without the return value is cached now; the set with it is another one.
+                var parameHelp = new ParameHelp(Common.Framework.ProviderHelper<SqlDataProvider>.Instance("SqlServer", "dataGroup", "data"));
+                Assert.Equal(3, parameHelp.GetSpParameterSet("member_add").Length);
+                Assert.Equal(ParameterDirection.ReturnValue, parameHelp.GetSpParameterSet("member_add", true)[0].Direction);
             });
         }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Web.Hosting;
 using Common.DEncrypt;
 using Xunit;
 
@@ -40,6 +42,40 @@ namespace Common.Tests
                 Assert.IsType<EncryptUnRe>(byDefault);
                 Assert.Same(byDefault, Factory.GetInstance());
                 Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", byDefault.EncryptString("abc"));
+            });
+        }
+
+        [Fact]
+        public void ConcurrentFirstUseCreatesOneProviderAndOneSingleton()
+        {
+            // A new ASP.NET domain, so that nothing is cached yet.
+            ((WebDomain)ApplicationHost.CreateApplicationHost(typeof(WebDomain), "/", AppDomain.CurrentDomain.BaseDirectory)).Execute(() =>
+            {
+                var start = new ManualResetEvent(false);
+                var got = new object[48];
+                var threads = new List<Thread>();
+                for (int i = 0; i < got.Length; i++)
+                {
+                    int n = i;
+                    threads.Add(new Thread(() =>
+                    {
+                        start.WaitOne();
+                        try
+                        {
+                            got[n] = n % 3 == 0 ? Factory.GetInstanceRe("EncryptRe") : n % 3 == 1 ? (object)EncryptProvider.Instance("EncryptUnRe")
+                                : Common.Singleton.Convert<IEncrypt>.CreateInstance("Common.DEncrypt.EncryptRe, Common");
+                        }
+                        catch (Exception ex)
+                        {
+                            got[n] = ex;
+                        }
+                    }) { IsBackground = true });
+                    threads[n].Start();
+                }
+                start.Set();
+                Assert.All(threads, t => Assert.True(t.Join(10000)));
+                for (int i = 3; i < got.Length; i++)
+                    Assert.Same(got[i % 3], got[i]);
             });
         }
 

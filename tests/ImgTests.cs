@@ -12,16 +12,17 @@ namespace Common.Tests
         [Fact]
         public void ColorsComeFromIntHexAndThePalette()
         {
-            // The low byte lands in the red channel, the third byte in blue (the reverse of "RRGGBB").
+            // "RRGGBB": the third byte is red, the low byte blue; the palette's first entry is blue.
             Color c = ColorHelp.GetColor(0x7F123456);
-            Assert.Equal(new[] { 255, 0x56, 0x34, 0x12 }, new int[] { c.A, c.R, c.G, c.B });
+            Assert.Equal(new[] { 255, 0x12, 0x34, 0x56 }, new int[] { c.A, c.R, c.G, c.B });
+            Assert.Equal(Color.Blue.ToArgb(), ColorHelp.GetColor(ColorHelp.GetColorStrArray()[0]).ToArgb());
             Assert.Equal(c, ColorHelp.GetColor("123456"));
             Assert.Equal("-1", ColorHelp.ConvertStringConvertDigit("FFFFFFFF", 16, 10));
             Assert.Throws<FormatException>(() => ColorHelp.GetColor("zz"));
 
             string[] palette = ColorHelp.GetColorStrArray();
             Assert.Equal(16, palette.Distinct().Count());
-            Assert.All(palette, hex => Assert.Equal(Convert.ToInt32(hex, 16) & 0xff, ColorHelp.GetColor(hex).R));
+            Assert.All(palette, hex => Assert.Equal(Convert.ToInt32(hex, 16) >> 16, ColorHelp.GetColor(hex).R));
             palette[0] = "changed";
             Assert.Equal("0000ff", ColorHelp.GetColorStrArray()[0]);
         }

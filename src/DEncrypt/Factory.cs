@@ -22,32 +22,36 @@ namespace Common.DEncrypt
         /// </summary>
         public static IEncryptRe GetInstanceRe(string name)
         {
-            if (dicIEncryptRe.ContainsKey(name))
+            lock (dicIEncryptRe)
             {
-                return dicIEncryptRe[name];
-            }
-            else
-            {
-                EncryptProvider provider = EncryptProvider.Instance(name);
-                IEncryptRe Encoder = (IEncryptRe)Common.Framework.Reflection.CreateObject(provider.ClassName);
-                // Dictionary.Add throws if two threads create the same name at once, since these
-                // static dictionaries have no lock.
-                dicIEncryptRe.Add(name, Encoder);
-                return Encoder;
+                if (dicIEncryptRe.ContainsKey(name))
+                {
+                    return dicIEncryptRe[name];
+                }
+                else
+                {
+                    EncryptProvider provider = EncryptProvider.Instance(name);
+                    IEncryptRe Encoder = (IEncryptRe)Common.Framework.Reflection.CreateObject(provider.ClassName);
+                    dicIEncryptRe.Add(name, Encoder);
+                    return Encoder;
+                }
             }
         }
         public static IEncryptUnRe GetInstanceUnRe(string name)
         {
-            if (dicIEncryptUnRe.ContainsKey(name))
+            lock (dicIEncryptUnRe)
             {
-                return dicIEncryptUnRe[name];
-            }
-            else
-            {
-                EncryptProvider provider = EncryptProvider.Instance(name);
-                IEncryptUnRe Encoder = (IEncryptUnRe)Common.Framework.Reflection.CreateObject(provider.ClassName);
-                dicIEncryptUnRe.Add(name, Encoder);
-                return Encoder;
+                if (dicIEncryptUnRe.ContainsKey(name))
+                {
+                    return dicIEncryptUnRe[name];
+                }
+                else
+                {
+                    EncryptProvider provider = EncryptProvider.Instance(name);
+                    IEncryptUnRe Encoder = (IEncryptUnRe)Common.Framework.Reflection.CreateObject(provider.ClassName);
+                    dicIEncryptUnRe.Add(name, Encoder);
+                    return Encoder;
+                }
             }
         }
         public static IEncryptRe GetInstanceRe()
@@ -64,16 +68,19 @@ namespace Common.DEncrypt
         /// </summary>
         public static IEncrypt GetInstance()
         {
-            if (dicIEncrytp.ContainsKey(""))
+            lock (dicIEncrytp)
             {
-                return dicIEncrytp[""];
-            }
-            else
-            {
-                EncryptProvider provider = EncryptProvider.Instance();
-                IEncrypt Encoder = (IEncrypt)Common.Framework.Reflection.CreateObject(provider.ClassName);
-                dicIEncrytp.Add("", Encoder);
-                return Encoder;
+                if (dicIEncrytp.ContainsKey(""))
+                {
+                    return dicIEncrytp[""];
+                }
+                else
+                {
+                    EncryptProvider provider = EncryptProvider.Instance();
+                    IEncrypt Encoder = (IEncrypt)Common.Framework.Reflection.CreateObject(provider.ClassName);
+                    dicIEncrytp.Add("", Encoder);
+                    return Encoder;
+                }
             }
         }
     }

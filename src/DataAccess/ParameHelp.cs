@@ -37,7 +37,7 @@ namespace Common.DataAccess
 
 		public IDbDataParameter[] GetSpParameterSet(string spName, bool includeReturnValueParameter)
 		{
-			string hashKey = dataProvider.ConnectionString + ":" + spName;
+			string hashKey = dataProvider.ConnectionString + ":" + spName + (includeReturnValueParameter ? ":include ReturnValue Parameter" : "");
 
 			IDbDataParameter[] cachedParameters = (IDbDataParameter[])paramCache[hashKey];
 
@@ -59,8 +59,8 @@ namespace Common.DataAccess
 			IDbCommand cmd;
 
 			using (IDbConnection cn = dataProvider.GetConnection())
+			using (cmd = dataProvider.GetCommand(spName, cn))
 			{
-				cmd = dataProvider.GetCommand(spName, cn);
 				cn.Open();
 
 				cmd.CommandType = CommandType.StoredProcedure;

@@ -22,14 +22,17 @@ namespace Common.Framework
 		/// <param name="objValue">对应class</param>
 		public static T Instance(string objValue, string sectionGroupName, string sectionName)
 		{
-			if (!arrDataProvider.ContainsKey(objValue))
-			{
-				arrDataProvider.Add(objValue, (T)Reflection.CreateProvider(sectionGroupName, sectionName, objValue));
-			}
-
 			T t;
 
-			t = arrDataProvider[objValue];
+			lock (arrDataProvider)
+			{
+				if (!arrDataProvider.ContainsKey(objValue))
+				{
+					arrDataProvider.Add(objValue, (T)Reflection.CreateProvider(sectionGroupName, sectionName, objValue));
+				}
+
+				t = arrDataProvider[objValue];
+			}
 			t.InitParam(objValue, sectionGroupName, sectionName);
 
 			return t;

@@ -112,6 +112,7 @@ namespace Common.Img
 
             int i = 0;
             int x1, x2, y1, y2;
+            Pen pen = new Pen(Color.Silver);
 
             // The lines are drawn before the text so the text lies over them. The speckles come
             // after, so they can land on the text.
@@ -125,7 +126,7 @@ namespace Common.Img
 
 
                 // 加入背景噪音,横线条
-                graphics.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                graphics.DrawLine(pen, x1, y1, x2, y2);
 
             }
 
@@ -151,9 +152,10 @@ namespace Common.Img
             {
                 // Width-1 and Height-1 keep the right and bottom edges of the outline inside the
                 // bitmap.
-                graphics.DrawRectangle(new Pen(Color.Silver), 0, 0, bitmap.Width - 1, bitmap.Height - 1);
+                graphics.DrawRectangle(pen, 0, 0, bitmap.Width - 1, bitmap.Height - 1);
             }
 
+            pen.Dispose();
             brush.Dispose();
         }
 

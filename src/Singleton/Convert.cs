@@ -23,15 +23,16 @@ namespace Common.Singleton
         /// <returns></returns>
         public static T CreateInstance(string className)
         {
-            // Check-then-add is not locked, so two threads asking for a new name at once can both
-            // create it and the second Add throws on the duplicate key.
-            if (!SingletonCreator.InstanceDictionary.ContainsKey(className))
+            lock (SingletonCreator.InstanceDictionary)
             {
-                // The cast throws if the created object is not a T.
-                T obj = (T)Framework.Reflection.CreateObject(className);
-                SingletonCreator.InstanceDictionary.Add(className, obj);
+                if (!SingletonCreator.InstanceDictionary.ContainsKey(className))
+                {
+                    // The cast throws if the created object is not a T.
+                    T obj = (T)Framework.Reflection.CreateObject(className);
+                    SingletonCreator.InstanceDictionary.Add(className, obj);
+                }
+                return SingletonCreator.InstanceDictionary[className];
             }
-            return SingletonCreator.InstanceDictionary[className];
         }
 
         /// <summary>

@@ -32,6 +32,12 @@ namespace Common.StrHelp
 				index = ~index;
 			}
 
+			// Equal words may stand on either side of the one found; start at the first of them.
+			while (index > 0 && new CaseInsensitiveComparer().Compare(autoCompleteWordList[index - 1], prefixText) == 0)
+			{
+				index--;
+			}
+
 			int matchingWordsCount = 0;
 
 			for (; matchingWordsCount < count && (index + matchingWordsCount) < autoCompleteWordList.Length; ++matchingWordsCount)

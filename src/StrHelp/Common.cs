@@ -288,7 +288,7 @@ public class ListDic<TKey, TValue> : IDictionary<TKey, TValue> {
     public bool Contains(KeyValuePair<TKey, TValue> item) {
 
         if (dic.ContainsKey(item.Key)) {
-            return item.Value.Equals(dic [item.Key]);
+            return EqualityComparer<TValue>.Default.Equals(item.Value, dic [item.Key]);
         } else { return false; }
     }
 
@@ -317,7 +317,7 @@ public class ListDic<TKey, TValue> : IDictionary<TKey, TValue> {
     /// 是否允许插入
     /// </summary>
     public bool IsReadOnly {
-        get { return true; }
+        get { return false; }
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace Common.Entity.Item
         {
             get
             {
-                return dr == null;
+                return dr == null || dr.IsNull(currentIndex);
             }
         }
         public bool MoveNext()
