@@ -48,7 +48,7 @@ namespace Common.Tests
     public class HttpHelpTests
     {
         [Fact]
-        public void FetchesBytesAndAsciiTextFromAUrl()
+        public void FetchesBytesAndTextFromAUrl()
         {
             int port;
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -64,11 +64,14 @@ namespace Common.Tests
             {
                 try
                 {
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < 5; i++)
                     {
                         HttpListenerContext ctx = listener.GetContext();
-                        byte[] body = ctx.Request.Url.AbsolutePath == "/bin" ? bytes : Encoding.UTF8.GetBytes("<p>hi é</p>");
-                        ctx.Response.ContentLength64 = body.Length;
+                        byte[] body = ctx.Request.Url.AbsolutePath == "/text" ? Encoding.UTF8.GetBytes("<p>hi é 中文</p>") : bytes;
+                        if (ctx.Request.Url.AbsolutePath == "/chunked")
+                            ctx.Response.SendChunked = true;
+                        else
+                            ctx.Response.ContentLength64 = body.Length;
                         ctx.Response.OutputStream.Write(body, 0, body.Length);
                         ctx.Response.Close();
                     }
@@ -80,7 +83,8 @@ namespace Common.Tests
             {
                 for (int i = 0; i < 3; i++)
                     Assert.Equal(bytes, HttpHelp.GetUrlBytes("http://127.0.0.1:" + port + "/bin"));
-                Assert.Equal("<p>hi ??</p>", HttpHelp.GetUrlStrs("http://127.0.0.1:" + port + "/text"));
+                Assert.Equal(bytes, HttpHelp.GetUrlBytes("http://127.0.0.1:" + port + "/chunked"));
+                Assert.Equal("<p>hi é 中文</p>", HttpHelp.GetUrlStrs("http://127.0.0.1:" + port + "/text"));
                 Assert.True(server.Join(10000));
             }
             finally

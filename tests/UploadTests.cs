@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using Common.FileHelp;
 using Xunit;
 
@@ -96,6 +98,13 @@ namespace Common.Tests
                 Assert.Contains("contentLengthRaw=\"" + body.Length + "\"", reply);
                 Assert.Contains("positionText=\"" + FileSizeConvert.FormatBytes(position) + "\"", reply);
                 Assert.Contains("contentLengthText=\"" + FileSizeConvert.FormatBytes(body.Length) + "\"", reply);
+                if (position > 0)
+                {
+                    // Time left is the elapsed time per byte so far times the bytes still to come.
+                    double elapsed = double.Parse(Regex.Match(reply, "elapsedTimeText=\"(\\S+) Min\"").Groups[1].Value, CultureInfo.InvariantCulture);
+                    double left = double.Parse(Regex.Match(reply, "remainingTimeText=\"(\\S+) Min\"").Groups[1].Value, CultureInfo.InvariantCulture);
+                    Assert.InRange(left, elapsed * (body.Length - position) / position * 0.9, elapsed * (body.Length - position) / position * 1.1);
+                }
                 files += Regex.Match(reply, "currentFileName=\"([^\"]*)\"").Groups[1].Value + " ";
             }
             Assert.Contains("big.bin", files);
@@ -106,6 +115,36 @@ namespace Common.Tests
             string uploads = Path.Combine(site.SiteDir, "App_Data", "uploads");
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(uploads, "big.bin")));
             Assert.Equal(small, File.ReadAllBytes(Path.Combine(uploads, "small.txt")));
+        }
+
+        [Fact]
+        public void SaveUploadFileNamesTheFirstFileAndKeepsTheClientNamesOfTheOthers()
+        {
+            WebDomain.Run(() =>
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "named-" + Guid.NewGuid().ToString("N"));
+                var files = new Common.SlickUpload.UploadedFileCollection();
+                foreach (string name in new[] { "a.bin", "b.txt" })
+                {
+                    File.WriteAllText(dir + "." + name, name);
+                    files.Add(new Common.SlickUpload.UploadedFile(name, dir + "." + name));
+                }
+                HttpContext.Current = new HttpContext(new TestWorkerRequest("POST", "CommonUploadID=n1", null, null));
+                HttpContext.Current.Items["Common.SlickUpload.UploadedFiles"] = files;
+                try
+                {
+                    // The library joins folder and name with a backslash.
+                    new Common.Web.AppControl.WebUploadProgressBar().SaveUploadFile("one.bin", true, dir);
+                    Assert.Equal("a.bin", File.ReadAllText(dir + "\\one.bin"));
+                    Assert.Equal("b.txt", File.ReadAllText(dir + "\\b.txt"));
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                    foreach (string name in new[] { "\\one.bin", "\\b.txt", ".a.bin", ".b.txt" })
+                        File.Delete(dir + name);
+                }
+            });
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Common.Tests
             var attrs = new ListDic<string, string>();
             attrs.Add("width", "300");
             attrs.Add("frameborder", "0");
-            Assert.Equal("<iframe id=\"f\" src=\"in.htm\" width=\"300\" frameborder=\"0\" />", HtmlTagHelp.WriteIFrame("in.htm", "f", attrs));
+            Assert.Equal("<iframe id=\"f\" src=\"in.htm\" width=\"300\" frameborder=\"0\" ></iframe>", HtmlTagHelp.WriteIFrame("in.htm", "f", attrs));
         }
 
         [Fact]
@@ -165,6 +165,17 @@ namespace Common.Tests
 
             doc.LoadXml(new RssItem("only", null, null, null, null, null).ToString());
             Assert.Equal("<item><title><![CDATA[only]]></title></item>", doc.OuterXml);
+        }
+
+        [Fact]
+        public void ControlSettingSetBeforeItsNamingContainerIsKept()
+        {
+            // The page parser sets markup properties before it adds the control to its container.
+            var calendar = new Common.Web.AppControl.WebCalendar { ID = "cal", IsContainTime = true };
+            var container = new UserControl { ID = "box" };
+            container.Controls.Add(calendar);
+            Assert.Equal("box$cal", calendar.UniqueID);
+            Assert.True(calendar.IsContainTime);
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace Common.Web
                 objString.Append("=");
                 objString.Append("\"" + otherAttributes.IndexOfValue(i) + "\" ");
             }
-            objString.Append("/>");
+            objString.Append("></iframe>");
             return objString.ToString();
         }
 

@@ -53,7 +53,7 @@ namespace Common.Web
 			{
 				string strUrl;
 
-				strUrl = "http://" + UrlSuffix;
+				strUrl = HttpContext.Current.Request.Url.Scheme + "://" + UrlSuffix;
 
 				if (strUrl[strUrl.Length - 1] == '/')
 				{

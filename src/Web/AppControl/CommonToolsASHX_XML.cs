@@ -36,12 +36,12 @@ namespace Common.Web.AppControl
             _xmlResult = new XmlDocument();
             // With no resolver, external DTDs and entities in the posted XML are not fetched.
             _xmlResult.XmlResolver = null;
-            // Loaded outside the try block, so malformed input throws before any XML reply is
-            // written.
-            _xmlResult.Load(context.Request.InputStream);
             
             try
             {
+                // Malformed or empty input throws here and gets an error reply.
+                _xmlResult.Load(context.Request.InputStream);
+
                 // An unknown root name matches no case, so the request document itself is sent
                 // back unchanged.
                 switch (_xmlResult.DocumentElement.Name)
@@ -98,10 +98,9 @@ namespace Common.Web.AppControl
                 xmlText.Append(string.Format("transferredLengthText='{0}' ", FileSizeConvert.FormatBytes(state.ContentLength - (state.ContentLength - state.Position))));
 
                 xmlText.Append(string.Format("elapsedTimeText='{0}' ", elapsed.TotalMinutes.ToString("G2") + " Min"));
-                // Gives estimated total time, not time left: elapsed plus elapsed/Position times
-                // bytes left. Example: 2 min for 25 of 100 bytes gives 2/25*75+2 = 8. When
-                // Position is 0, the double division yields Infinity or NaN.
-                xmlText.Append(string.Format("remainingTimeText='{0}' ", (elapsed.TotalMinutes / state.Position * (state.ContentLength - state.Position) + elapsed.TotalMinutes).ToString("G2") + " Min"));
+                // Time left: elapsed/Position times bytes left. Example: 2 min for 25 of 100 bytes
+                // gives 2/25*75 = 6. When Position is 0, the double division yields Infinity or NaN.
+                xmlText.Append(string.Format("remainingTimeText='{0}' ", (elapsed.TotalMinutes / state.Position * (state.ContentLength - state.Position)).ToString("G2") + " Min"));
 
                 // The file name is escaped because it goes inside a single-quoted attribute; the
                 // other values are numbers or formatted sizes.

@@ -90,18 +90,18 @@ namespace Common.Web.AppControl
         {
             get
             {
-                if (ViewState[UniqueID + ":IsContainTime"] == null)
+                if (ViewState["IsContainTime"] == null)
                 {
                     return false;
                 }
                 else
                 {
-                    return (bool)ViewState[UniqueID + ":IsContainTime"];
+                    return (bool)ViewState["IsContainTime"];
                 }
             }
             set
             {
-                ViewState[UniqueID + ":IsContainTime"] = value;
+                ViewState["IsContainTime"] = value;
             }
 
         }

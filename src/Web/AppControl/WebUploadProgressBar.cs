@@ -93,10 +93,10 @@ namespace Common.Web.AppControl
         {
             get
             {
-                if (ViewState["UploadPath" + UniqueID] == null) return null;
-                else return ViewState["UploadPath" + UniqueID].ToString();
+                if (ViewState["UploadPath"] == null) return null;
+                else return ViewState["UploadPath"].ToString();
             }
-            set { ViewState["UploadPath" + UniqueID] = value; }
+            set { ViewState["UploadPath"] = value; }
         }
 
         //上传的文件
@@ -136,7 +136,7 @@ namespace Common.Web.AppControl
             {
                 for (int i = 0; i < Myfile.Count; i++)
                 {
-                    string aFileName = path + "\\" + fileNames[i];
+                    string aFileName = path + "\\" + (i < fileNames.Length ? fileNames[i] : Path.GetFileName(Myfile[i].ClientName));
                     Myfile[i].SaveAs(aFileName, isOverride);                                           
                 }
             }

@@ -22,6 +22,14 @@ namespace Common.Web.Net
             HttpWebRequest htmlRequest = (HttpWebRequest)WebRequest.Create(urlPage);
             using (HttpWebResponse htmlResponse = (HttpWebResponse)htmlRequest.GetResponse())
             {
+                // Chunked or unsized replies have no length (-1): read them to the end.
+                if (htmlResponse.ContentLength < 0)
+                {
+                    MemoryStream allStream = new MemoryStream();
+                    htmlResponse.GetResponseStream().CopyTo(allStream);
+                    return allStream.ToArray();
+                }
+
                 byte[] htmlBuffer = new byte[htmlResponse.ContentLength];
                 Stream htmlStream = htmlResponse.GetResponseStream();
 
@@ -49,7 +57,7 @@ namespace Common.Web.Net
             WebRequest request = WebRequest.Create(url);
             using (Stream s = request.GetResponse().GetResponseStream())
             {
-                using (StreamReader sr = new StreamReader(s, Encoding.ASCII))
+                using (StreamReader sr = new StreamReader(s, Encoding.UTF8))
                 {
                     return sr.ReadToEnd();
                 }
@@ -87,7 +95,7 @@ namespace Common.Web.Net
                         startBytes = Convert.ToInt64(range[1]);
                     }
                     _Response.AddHeader("Content-Length", (fileLength - startBytes).ToString());
-                    if (startBytes != 0)
+                    if (_Request.Headers["Range"] != null)
                     {
                         _Response.AddHeader("Content-Range", string.Format(" bytes {0}-{1}/{2}", startBytes, fileLength - 1, fileLength));
                     }
