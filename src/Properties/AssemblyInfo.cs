@@ -1,9 +1,10 @@
 using System.Web.UI;
+using Common.Resources;
 
-// The resources that the controls ask WebResource.axd for; the names are those of Resources.Help.
-[assembly: WebResource("Common.Resources.Js.calendar.js", "text/javascript")]
-[assembly: WebResource("Common.Resources.Image.calendarDrop.gif", "image/gif")]
-[assembly: WebResource("Common.Resources.Image.calendarDrop1.gif", "image/gif")]
-[assembly: WebResource("Common.Resources.Htm.UploadProgressBar.htm", "text/html")]
+// The resources that the controls ask WebResource.axd for.
+[assembly: WebResource(Help.Js_calendar, "text/javascript")]
+[assembly: WebResource(Help.Img_calendarDrop, "image/gif")]
+[assembly: WebResource(Help.Img_calendarDrop1, "image/gif")]
+[assembly: WebResource(Help.Htm_UploadProgressBar, "text/html")]
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Common.Tests")]

@@ -24,10 +24,10 @@ namespace Common.Web.AppControl
 
         protected override object SaveViewState()
         {
-            string calendarDropImgUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), "Common.Resources.Js.calendar.js");
+            string calendarJsUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), Common.Resources.Help.Js_calendar);
 
             LiteralControl lc = new LiteralControl();
-            lc.Text = String.Format("<script language='javascript' type='text/javascript' src='{0}'></script>", calendarDropImgUrl);
+            lc.Text = String.Format("<script language='javascript' type='text/javascript' src='{0}'></script>", calendarJsUrl);
 
             Page.Controls.Add(lc);
 
@@ -38,8 +38,8 @@ namespace Common.Web.AppControl
         {
             base.Render(writer);
 
-            string srcUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), "Common.Resources.Image.calendarDrop.gif");
-            string onMouseOverUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), "Common.Resources.Image.calendarDrop1.gif");
+            string srcUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), Common.Resources.Help.Img_calendarDrop);
+            string onMouseOverUrl = Page.ClientScript.GetWebResourceUrl(this.GetType(), Common.Resources.Help.Img_calendarDrop1);
             
             writer.Write(String.Format("<img border='0' " +
                 "src={0} " +

@@ -53,7 +53,7 @@ namespace Common.Web.AppControl
             {
                 if (_Url_UploadProgressBar == null)
                 {
-                    _Url_UploadProgressBar = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "Common.Resources.Htm.UploadProgressBar.htm");
+                    _Url_UploadProgressBar = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), Common.Resources.Help.Htm_UploadProgressBar);
                 }
                 return _Url_UploadProgressBar;
             }
