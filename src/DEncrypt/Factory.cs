@@ -13,7 +13,7 @@ namespace Common.DEncrypt
         /// <summary>
         /// The plain IEncrypt cache only ever uses the empty-string key, for the default provider.
         /// </summary>
-        private static Dictionary<string, IEncrypt> dicIEncrytp = new Dictionary<string, IEncrypt>();
+        private static Dictionary<string, IEncrypt> dicIEncrypt = new Dictionary<string, IEncrypt>();
         private static Dictionary<string, IEncryptUnRe> dicIEncryptUnRe = new Dictionary<string, IEncryptUnRe>();
         private static Dictionary<string, IEncryptRe> dicIEncryptRe = new Dictionary<string, IEncryptRe>();
         /// <summary>
@@ -68,17 +68,17 @@ namespace Common.DEncrypt
         /// </summary>
         public static IEncrypt GetInstance()
         {
-            lock (dicIEncrytp)
+            lock (dicIEncrypt)
             {
-                if (dicIEncrytp.ContainsKey(""))
+                if (dicIEncrypt.ContainsKey(""))
                 {
-                    return dicIEncrytp[""];
+                    return dicIEncrypt[""];
                 }
                 else
                 {
                     EncryptProvider provider = EncryptProvider.Instance();
                     IEncrypt Encoder = (IEncrypt)Common.Framework.Reflection.CreateObject(provider.ClassName);
-                    dicIEncrytp.Add("", Encoder);
+                    dicIEncrypt.Add("", Encoder);
                     return Encoder;
                 }
             }

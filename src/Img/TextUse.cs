@@ -139,12 +139,12 @@ namespace Common.Img
             i = 0;
             for (i = 0; i < 100; i++)
             {
-                int x5 = rnd.Next(bitmap.Width);
-                int y5 = rnd.Next(bitmap.Height);
+                int pixelX = rnd.Next(bitmap.Width);
+                int pixelY = rnd.Next(bitmap.Height);
 
                 // Next() never returns a negative number, so the alpha byte of each speckle is
                 // between 0 and 127.
-                bitmap.SetPixel(x5, y5, Color.FromArgb(rnd.Next()));
+                bitmap.SetPixel(pixelX, pixelY, Color.FromArgb(rnd.Next()));
             }
 
             // 增加边框形状

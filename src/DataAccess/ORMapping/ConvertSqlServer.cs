@@ -117,7 +117,7 @@ namespace Common.DataAccess.ORMapping
             {
                 string paramName = ldParams.IndexOfKey(i);
                 object fieldValue = ldParams.IndexOfValue(i).ObjectValue;
-                ParameterDirection paramDirection = ldParams.IndexOfValue(i).ParamDiretion;
+                ParameterDirection paramDirection = ldParams.IndexOfValue(i).ParamDirection;
 
                 if (Cmd.Parameters.Contains(paramName))
                 {
@@ -137,13 +137,13 @@ namespace Common.DataAccess.ORMapping
             private object _ObjectValue;
             public object ObjectValue { get { return _ObjectValue; } }
 
-            private ParameterDirection _ParamDiretion;
-            public ParameterDirection ParamDiretion { get { return _ParamDiretion; } }
+            private ParameterDirection _ParamDirection;
+            public ParameterDirection ParamDirection { get { return _ParamDirection; } }
 
             public Param(object value, ParameterDirection direction)
             {
                 _ObjectValue = value;
-                _ParamDiretion = direction;
+                _ParamDirection = direction;
             }
         }
     }

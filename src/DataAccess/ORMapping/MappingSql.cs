@@ -80,9 +80,9 @@ namespace Common.DataAccess.ORMapping
             else
                 where1 = where;
 
-            long xiaBiao = (currentPage - 1) * pageSize + 1;
-            long aa = xiaBiao + pageSize - 1;
-            string bb = string.Format("{0} between {1} and {2}", rownumber, xiaBiao, aa);
+            long firstRow = (currentPage - 1) * pageSize + 1;
+            long lastRow = firstRow + pageSize - 1;
+            string rowRange = string.Format("{0} between {1} and {2}", rownumber, firstRow, lastRow);
 
             Clear();
 
@@ -93,11 +93,11 @@ namespace Common.DataAccess.ORMapping
 
             AddSql(")\r\n");
 
-            AddSql(string.Format("select {0} from {1} where {2}", sF.ToString(), strRand, bb));
+            AddSql(string.Format("select {0} from {1} where {2}", sF.ToString(), strRand, rowRange));
 
-            DataTable xx = ExecuteDataTable(conn);
+            DataTable table = ExecuteDataTable(conn);
             count = (int)((IDataParameter)Cmd.Parameters["count"]).Value;
-            return xx;
+            return table;
         }
         public override DataTable Select(string tables, string fields, string where, ListDic<string, object> sqlParams, AscDescClass ascDesc, int currentPage, int pageSize, out int count, System.Data.SqlClient.SqlConnection conn)
         {

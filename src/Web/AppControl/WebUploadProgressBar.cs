@@ -111,13 +111,13 @@ namespace Common.Web.AppControl
         //保存文件
         public void SaveUploadFiles(bool isOverride, string path)
         {
-            SlickUpload.UploadedFileCollection Myfile = UploadedFiles;
-            if (Myfile != null)
+            SlickUpload.UploadedFileCollection files = UploadedFiles;
+            if (files != null)
             {
-                for (int i = 0; i < Myfile.Count; i++)
+                for (int i = 0; i < files.Count; i++)
                 {
-                    string aFileName = path + "\\" + Path.GetFileName(Myfile[i].ClientName);
-                    Myfile[i].SaveAs(aFileName, isOverride);
+                    string aFileName = path + "\\" + Path.GetFileName(files[i].ClientName);
+                    files[i].SaveAs(aFileName, isOverride);
                 }
             }
         }
@@ -131,13 +131,13 @@ namespace Common.Web.AppControl
 
         public void SaveUploadFiles(string[] fileNames, bool isOverride, string path)
         {
-            SlickUpload.UploadedFileCollection Myfile = SlickUpload.HttpUploadModule.GetUploadedFiles();
-            if (Myfile != null)
+            SlickUpload.UploadedFileCollection files = SlickUpload.HttpUploadModule.GetUploadedFiles();
+            if (files != null)
             {
-                for (int i = 0; i < Myfile.Count; i++)
+                for (int i = 0; i < files.Count; i++)
                 {
-                    string aFileName = path + "\\" + (i < fileNames.Length ? fileNames[i] : Path.GetFileName(Myfile[i].ClientName));
-                    Myfile[i].SaveAs(aFileName, isOverride);                                           
+                    string aFileName = path + "\\" + (i < fileNames.Length ? fileNames[i] : Path.GetFileName(files[i].ClientName));
+                    files[i].SaveAs(aFileName, isOverride);                                           
                 }
             }
         }
