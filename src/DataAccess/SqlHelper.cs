@@ -126,8 +126,7 @@ namespace Common.DataAccess
             // commit, rollback and disposal.
             IDbCommand command = transaction.Connection.CreateCommand();
             parameHelp.PrepareCommand(command, transaction.Connection, transaction, commandType, commandText, commandParameters);
-            int result = command.ExecuteNonQuery();
-            return result;
+            return command.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -144,8 +143,7 @@ namespace Common.DataAccess
             {
                 IDbCommand command = connection.CreateCommand();
                 parameHelp.PrepareCommand(command, connection, (IDbTransaction)null, commandType, commandText, commandParameters);
-                int result = command.ExecuteNonQuery();
-                return result;
+                return command.ExecuteNonQuery();
             }
 
         }
@@ -545,8 +543,7 @@ namespace Common.DataAccess
             // behavior includes CloseConnection.
             IDbCommand command = connection.CreateCommand();
             parameHelp.PrepareCommand(command, connection, transaction, commandType, commandText, commandParameters);
-            IDataReader r = command.ExecuteReader(behavior);
-            return r;
+            return command.ExecuteReader(behavior);
         }
 
         /// <summary>
@@ -750,8 +747,7 @@ namespace Common.DataAccess
             {
                 IDbCommand command = connection.CreateCommand();
                 parameHelp.PrepareCommand(command, connection, (IDbTransaction)null, commandType, commandText, commandParameters);
-                object result = command.ExecuteScalar();
-                return result;
+                return command.ExecuteScalar();
             }
         }
 
@@ -810,8 +806,7 @@ namespace Common.DataAccess
             // Runs inside the caller's transaction on its connection, which stays open.
             IDbCommand command = transaction.Connection.CreateCommand();
             parameHelp.PrepareCommand(command, transaction.Connection, transaction, commandType, commandText, commandParameters);
-            object result = command.ExecuteScalar();
-            return result;
+            return command.ExecuteScalar();
         }
 
         /// <summary>

@@ -41,11 +41,7 @@ namespace Common.Framework
 
 		public static ProviderConfiguration GetProviderConfiguration(string sectionGroupName, string sectionName)
 		{
-			ProviderConfiguration pc;
-
-			pc = (ProviderConfiguration)ConfigurationManager.GetSection(string.Format("{0}/{1}", sectionGroupName, sectionName));
-
-			return pc;
+			return (ProviderConfiguration)ConfigurationManager.GetSection(string.Format("{0}/{1}", sectionGroupName, sectionName));
 		}
 
 

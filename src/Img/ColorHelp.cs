@@ -20,8 +20,7 @@ namespace Common.Img
             int blue = colorInt & 0xff;
             int green = (colorInt & 0xff00) >> 8; // &0xff00 取得 G ，右移8位
             int red = (colorInt & 0xff0000) >> 16; //右移16位
-            Color color = Color.FromArgb(red, green, blue);
-            return color;
+            return Color.FromArgb(red, green, blue);
         }
 
         /// <summary>

@@ -136,7 +136,6 @@ namespace Common.Img
             graphics.DrawString(text, font, brush, x, y);
 
             // 加入图片背景噪音
-            i = 0;
             for (i = 0; i < 100; i++)
             {
                 int pixelX = rnd.Next(bitmap.Width);

@@ -80,12 +80,10 @@ namespace Common.SlickUpload
         {
             get
             {
-                bool current;
                 lock (this)
                 {
-                    current = _autoDropState;
+                    return _autoDropState;
                 }
-                return current;
             }
             set
             {

@@ -51,9 +51,7 @@ namespace Common.Web
 		{
 			get
 			{
-				string strUrl;
-
-				strUrl = HttpContext.Current.Request.Url.Scheme + "://" + UrlSuffix;
+				string strUrl = HttpContext.Current.Request.Url.Scheme + "://" + UrlSuffix;
 
 				if (strUrl[strUrl.Length - 1] == '/')
 				{

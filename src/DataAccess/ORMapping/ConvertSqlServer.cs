@@ -127,7 +127,7 @@ namespace Common.DataAccess.ORMapping
                 }
                 else
                 {
-                    (Cmd as SqlCommand).Parameters.AddWithValue(paramName, fieldValue).Direction = paramDirection; ;
+                    (Cmd as SqlCommand).Parameters.AddWithValue(paramName, fieldValue).Direction = paramDirection;
                 }
             }
         }

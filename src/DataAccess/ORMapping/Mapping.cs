@@ -145,7 +145,7 @@ namespace Common.DataAccess.ORMapping
         {
             InitCmd(conn);
             DataSet ds = new DataSet();
-            IDbDataAdapter adapter = (IDbDataAdapter)iconvert.GetDataAdapter();
+            IDbDataAdapter adapter = iconvert.GetDataAdapter();
             adapter.SelectCommand = Cmd;
             adapter.Fill(ds);
             return ds.Tables[0];

@@ -64,7 +64,7 @@ namespace Common.Web.AppControl
         {
             get
             {
-                return String.Format("ShowUploadBar();");
+                return "ShowUploadBar();";
             }
 
         }

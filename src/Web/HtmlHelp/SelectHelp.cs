@@ -17,9 +17,7 @@ namespace Common.Web.HtmlHelp
 	{
 		public static int GetSelectedIndex(HtmlSelect sel, string theValue)
 		{
-			int count;
-
-			count = sel.Items.Count;
+			int count = sel.Items.Count;
 			for (int i = 0; i < count; i++)
 			{
 				if (sel.Items[i].Value == theValue)
@@ -36,9 +34,7 @@ namespace Common.Web.HtmlHelp
 
 		public static int GetSelectedIndex(DropDownList sel, string theValue)
 		{
-			int count;
-
-			count = sel.Items.Count;
+			int count = sel.Items.Count;
 			for (int i = 0; i < count; i++)
 			{
 				if (sel.Items[i].Value == theValue)
@@ -56,9 +52,7 @@ namespace Common.Web.HtmlHelp
 
 		public static int GetSelectedIndex(CheckBoxList sel, string theValue)
 		{
-			int count;
-
-			count = sel.Items.Count;
+			int count = sel.Items.Count;
 			for (int i = 0; i < count; i++)
 			{
 				if (sel.Items[i].Value == theValue)
@@ -75,9 +69,7 @@ namespace Common.Web.HtmlHelp
 
 		public static int GetSelectedIndex(RadioButtonList sel, string theValue)
 		{
-			int count;
-
-			count = sel.Items.Count;
+			int count = sel.Items.Count;
 			for (int i = 0; i < count; i++)
 			{
 				if (sel.Items[i].Value == theValue)

@@ -87,7 +87,7 @@ namespace Common.Web.Net
                     long startBytes = 0;
 
                     int pack = 10240; //10K bytes
-                    int sleep = (int)Math.Floor((double)(1000 * pack / _speed)) + 1;
+                    int sleep = (int)(1000 * pack / _speed) + 1;
                     if (_Request.Headers["Range"] != null)
                     {
                         _Response.StatusCode = 206;
@@ -106,7 +106,7 @@ namespace Common.Web.Net
 
                     //---循环下载
                     _binaryReader.BaseStream.Seek(startBytes, SeekOrigin.Begin);
-                    int maxCount = (int)Math.Floor((double)((fileLength - startBytes) / pack)) + 1;
+                    int maxCount = (int)((fileLength - startBytes) / pack) + 1;
                     for (int i = 0; i < maxCount; i++)
                     {
                         if (_Response.IsClientConnected)
