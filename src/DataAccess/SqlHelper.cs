@@ -29,7 +29,7 @@ namespace Common.DataAccess
         /// <param name="objValue">对应config中的键值</param>
         private void InitData(string objValue)
         {
-            dataProviderUse = ProviderHelper<T>.Instance(objValue, "dataGroup", "data");
+            dataProviderUse = ProviderHelper<T>.Instance(objValue, DataProvider.sectionGroupName, DataProvider.sectionName);
             parameHelp = new ParameHelp(dataProviderUse);
         }
 
@@ -55,7 +55,7 @@ namespace Common.DataAccess
         /// </summary>
         protected SqlHelper()
         {
-            string strdefaultValue = ProviderConfiguration.GetProviderConfiguration("dataGroup", "data").DefaultProvider;
+            string strdefaultValue = ProviderConfiguration.GetProviderConfiguration(DataProvider.sectionGroupName, DataProvider.sectionName).DefaultProvider;
             InitData(strdefaultValue);
         }
 

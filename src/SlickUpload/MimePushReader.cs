@@ -91,7 +91,7 @@ namespace Common.SlickUpload
                         }
                         _handler.BeginPart(ParseHeaders(Encoding.UTF8.GetString(_pending, pos, headersEnd - pos)));
                         _inPart = true;
-                        pos = headersEnd + 4;
+                        pos = headersEnd + HeadersEnd.Length;
                         _state = ReadState.Data;
                         break;
                 }

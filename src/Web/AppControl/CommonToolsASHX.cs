@@ -28,7 +28,7 @@ namespace Common.Web.AppControl
         private ICtrl_Ashx Get_ICtrl_Ashx(string type)
         {
             ICtrl_Ashx iAshx = null;
-            if (type == "WebCheckCode")
+            if (type == UrlInfo.Value_WebCheckCode_Identity)
             {
                 iAshx = new WebCheckCode.Ashx_WebCheckCode();
             }
