@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Common.Tests
 {
-    /// <summary>SqlHelper's jobs as a site runs them, through the SQL Server stand-in.</summary>
+    /// <summary>SqlHelper as a site uses it, through the SQL Server stand-in.</summary>
     [Collection("SqlServerStandIn")]
     public class DataAccessTests
     {

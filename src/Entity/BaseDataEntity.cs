@@ -390,7 +390,7 @@ namespace Common.Entity
                 tableNameList.Add(MyClassName());
 
                 //根据表结构内数据的记录值生成语句
-                ListDic<string, object> operPramList = new ListDic<string, object>();
+                ListDic<string, object> operParamList = new ListDic<string, object>();
                 StringBuilder whereClause = new StringBuilder();
                 whereClause.Append(" 1=1 ");
                 // Excluded fields drop out of the select list only; if they hold values, they
@@ -400,10 +400,10 @@ namespace Common.Entity
                     if (!(dt.Rows[currentRow][i] is DBNull))
                     {
                         whereClause.Append(string.Format(" and {0}=@{0}", dt.Columns[i].ColumnName));
-                        operPramList.Add(dt.Columns[i].ColumnName, dt.Rows[currentRow][i]);
+                        operParamList.Add(dt.Columns[i].ColumnName, dt.Rows[currentRow][i]);
                     }
                 }
-                dtTable = map.Select(tableNameList, columnList, whereClause.ToString(), operPramList, ascDesc, currentPage, pageSize, out count, conn);
+                dtTable = map.Select(tableNameList, columnList, whereClause.ToString(), operParamList, ascDesc, currentPage, pageSize, out count, conn);
             }
             else
             {
