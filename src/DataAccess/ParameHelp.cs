@@ -6,7 +6,7 @@ using System.Data;
 namespace Common.DataAccess
 {
 	/// <summary>
-	/// SQLHelperParameterCache provides functions to leverage a
+	/// ParameHelp provides functions to leverage a
 	/// static cache of procedure parameters, and the
 	/// ability to discover parameters for stored procedures at run-time.
 	/// </summary>
