@@ -81,16 +81,12 @@ namespace Common.Tests
             }
             string page = await post;
 
+            List<string> receiving = replies.FindAll(reply => reply.Contains("state=\"ReceivingData\""));
             long last = 0;
-            int receiving = 0;
             string files = "";
-            foreach (string reply in replies)
+            for (int i = 0; i < receiving.Count; i++)
             {
-                if (!reply.Contains("state=\"ReceivingData\""))
-                {
-                    continue;
-                }
-                receiving++;
+                string reply = receiving[i];
                 Assert.Contains("haveStatus=\"true\"", reply);
                 long position = long.Parse(Regex.Match(reply, "positionRaw=\"(\\d+)\"").Groups[1].Value);
                 Assert.InRange(position, last, body.Length);
@@ -100,15 +96,23 @@ namespace Common.Tests
                 Assert.Contains("contentLengthText=\"" + FileSizeConvert.FormatBytes(body.Length) + "\"", reply);
                 if (position > 0)
                 {
-                    // Time left is the elapsed time per byte so far times the bytes still to come.
+                    // Time left is the elapsed time per byte so far times the bytes still to come. The handler reads
+                    // the position again for it while the upload goes on, so that position lies between this reply's
+                    // positionRaw and the next reply's; the last reply has no lower bound.
                     double elapsed = double.Parse(Regex.Match(reply, "elapsedTimeText=\"(\\S+) Min\"").Groups[1].Value, CultureInfo.InvariantCulture);
                     double left = double.Parse(Regex.Match(reply, "remainingTimeText=\"(\\S+) Min\"").Groups[1].Value, CultureInfo.InvariantCulture);
-                    Assert.InRange(left, elapsed * (body.Length - position) / position * 0.9, elapsed * (body.Length - position) / position * 1.1);
+                    double lower = 0;
+                    if (i + 1 < receiving.Count)
+                    {
+                        long next = long.Parse(Regex.Match(receiving[i + 1], "positionRaw=\"(\\d+)\"").Groups[1].Value);
+                        lower = elapsed * (body.Length - next) / next * 0.9;
+                    }
+                    Assert.InRange(left, lower, elapsed * (body.Length - position) / position * 1.1);
                 }
                 files += Regex.Match(reply, "currentFileName=\"([^\"]*)\"").Groups[1].Value + " ";
             }
             Assert.Contains("big.bin", files);
-            Assert.True(receiving > 3, "progress seen " + receiving + " times");
+            Assert.True(receiving.Count > 3, "progress seen " + receiving.Count + " times");
             Assert.InRange(last, 1, body.Length - 1);
 
             Assert.Contains("<li>big.bin (300000 bytes)</li>", page);
